@@ -18,6 +18,34 @@ namespace Cylinder
 	/// </summary>
 	public static class AssetManager
 	{
+		// Effects by what they are played for, as indices into soundEffects.
+		public enum SFX : int
+		{
+			COMBO = (int)Definitions.SOUND_SMALL_EX,
+			COMBOBEAM = (int)Definitions.SOUND_LASER_EX,
+			SILVERMATCH = (int)Definitions.SOUND_SUCK,
+			SILVERAPPEAR = (int)Definitions.SOUND_RISE,
+			SWAP = (int)Definitions.SOUND_SPIN,
+			LEVELCLEARED = (int)Definitions.SOUND_WIN,
+			GAMEOVER = (int)Definitions.SOUND_LOSE
+		}
+
+		// Effects of the menu buttons.
+		public static class SND
+		{
+			public const uint SELECT = Definitions.SOUND_CLICK;
+			public const uint BACK = Definitions.SOUND_UNCLICK;
+		}
+
+		// The game types a board plays, as GameState passes them.
+		public enum StateOfGame : int
+		{
+			ONE_PLAYER = Mode.GAME_ENDLESS,
+			SPEED = Mode.GAME_MULTIPLAYER,
+			STRATEGY = Mode.GAME_PUZZLE,
+			RELAX = Mode.GAME_RELAX
+		}
+
 		// To handle multiple sound instances
 		private static int soundChannel = 0;
 

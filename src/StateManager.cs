@@ -16,6 +16,15 @@ namespace Cylinder{
         }
 
         private static int currentMode = 0;
+
+        /// <summary>
+        /// Modes entered from outside the menus. A storage failure goes back to the attract
+        /// screen, so the next press asks for storage again.
+        /// </summary>
+        public static class States
+        {
+            public const int MESSAGE = (int)Definitions.States.kStateAttractMode;
+        }
         
         /// <summary>
         /// Any button or trigger on the attract screen sends action 1, fired on release, not on
@@ -291,7 +300,7 @@ namespace Cylinder{
                 }
                 if (padState.Buttons.A == ButtonState.Released && ARepeat[player] == 0.2f)
                 {
-                    // On the multiplayer intro screen a non-participant's A opens the tutorial
+                    // On the multiplayer intro screen a non-participant's A joins the lobby
                     // instead of acting on the highlighted element.
                     if (gameMode.Type == Mode.multi_intro && !willPlay[player])
                     {

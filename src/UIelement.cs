@@ -15,6 +15,39 @@ namespace Cylinder
     /// </summary>
     public class UIelement
     {
+        // icons of the buttons: none, or the cart of the buy buttons
+        public const int BUTTON_STD = 0;
+        public const int BUTTON_GREEN = Definitions.ICONS_CART_X;
+
+        /// <summary>
+        /// The actions of the buttons that Start and B stand for, and the lobby's join.
+        /// </summary>
+        public static class ACTION
+        {
+            public const int RESUME_GAME = (int)Definitions.Actions.ACTION_CONTINUE_PLAY;
+            public const int START = (int)Definitions.Actions.ACTION_START_ENDLESS;
+            public const int BACK = (int)Definitions.Actions.ACTION_RETURN_TO_MENU;
+            public const int MP_TUTORIAL = (int)Definitions.Actions.ACTION_ADD_TO_PLAYING;
+
+            /// <summary>
+            /// The title of the button that carries the action.
+            /// </summary>
+            public static string name(int action)
+            {
+                switch (action)
+                {
+                    case RESUME_GAME:
+                        return "Resume Game";
+                    case START:
+                        return "Start";
+                    case BACK:
+                        return "Back";
+                    default:
+                        return "";
+                }
+            }
+        }
+
         public string name = "";
         public int m_action = -1;
         public float xPos = -1;

@@ -228,6 +228,32 @@ namespace Cylinder {
 
 	public class Mode {
 
+		// game types, as Definitions.GameModes numbers them
+		public const int GAME_NONE = (int)Definitions.GameModes.kNoMode;
+		public const int GAME_ENDLESS = (int)Definitions.GameModes.kEndlessMode;
+		public const int GAME_MULTIPLAYER = (int)Definitions.GameModes.kMultiplayerMode;
+		public const int GAME_PUZZLE = (int)Definitions.GameModes.kPuzzleMode;
+		public const int GAME_RELAX = (int)Definitions.GameModes.kRelaxMode;
+
+		// menu types
+		public const int attract = (int)Definitions.MenuTypes.kAttractMode;
+		public const int multi_intro = (int)Definitions.MenuTypes.kMultiplayerSelect;
+
+		// modes GameMain handles
+		public const int MODE_FINISH = (int)Definitions.States.kNewMainMenu;
+		public const int MODE_INIT_ENDLESS = (int)Definitions.States.kStartEndless;
+		public const int MODE_INIT_MULTI = (int)Definitions.States.kStartMultiplayer;
+		public const int MODE_FREEPLAY = (int)Definitions.States.kNewRelaxMenu;
+
+		// actions of the end-of-game buttons
+		public const int BUTTON_SCORES = (int)Definitions.Actions.ACTION_RETURN_TO_MENU;
+		public const int BUTTON_RETRY = (int)Definitions.Actions.ACTION_START_MULTIPLAYER;
+		public const int BUTTON_RETRY_ENDLESS = (int)Definitions.Actions.ACTION_START_ENDLESS;
+		public const int BUTTON_FREEPLAY_MENU = (int)Definitions.Actions.ACTION_GOTO_RELAX;
+		public const int BUTTON_RETRY_PUZZLE = (int)Definitions.Actions.ACTION_RETRY_PUZZLE;
+		public const int BUTTON_NEXT_PUZZLE = (int)Definitions.Actions.ACTION_NEXT_PUZZLE;
+		public const int BUTTON_BUY_ENDLESS = (int)Definitions.Actions.ACTION_BUY_GAME;
+
 		public int Type;
 
 		public virtual void doAction(int action, int player) {
