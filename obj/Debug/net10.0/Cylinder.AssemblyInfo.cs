@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("Cylinder")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+eb43a5cf1f638a3f59d283afaf2301aeeaecc9b7")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+03d911f7b7c0135be483aaf11a14a5d8d676303a")]
 [assembly: System.Reflection.AssemblyProductAttribute("Cylinder")]
 [assembly: System.Reflection.AssemblyTitleAttribute("Cylinder")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
