@@ -134,13 +134,18 @@ namespace Cylinder.Tests
             return padCount++;
         }
 
-        /// <summary>Holds a button for some frames, then lets it go for some frames.</summary>
-        public void Press(int pad, int button, int hold = 6, int release = 8)
+        /// <summary>
+        /// Holds a button, then lets it go, each for at least some frames and some time: the
+        /// game's repeat timers count real seconds.
+        /// </summary>
+        public void Press(int pad, int button, double hold = 0.1, double release = 0.3)
         {
             SDL_JoystickSetVirtualButton(pads[pad], button, 1);
-            Frames(hold);
+            Frames(3);
+            Seconds(hold);
             SDL_JoystickSetVirtualButton(pads[pad], button, 0);
-            Frames(release);
+            Frames(3);
+            Seconds(release);
         }
 
         public void Hold(int pad, int button, bool down)
@@ -182,7 +187,7 @@ namespace Cylinder.Tests
                 UIelement from = Buttons(mode).Find(e => e.bIsSelected) ?? Buttons(mode)[0];
                 float dx = target.xPos - from.xPos, dy = target.yPos - from.yPos;
                 int button = Math.Abs(dx) > Math.Abs(dy) ? (dx > 0 ? Right : Left) : (dy > 0 ? Down : Up);
-                Press(pad, button, 3, 14);
+                Press(pad, button);
             }
             Assert.True(target.bIsSelected, "could not reach " + title);
             Press(pad, A);
@@ -190,11 +195,11 @@ namespace Cylinder.Tests
 
         public static T Field<T>(object owner, string name)
         {
-            for (Type type = owner.GetType(); ; type = type.BaseType)
+            for (Type type = owner as Type ?? owner.GetType(); ; type = type.BaseType)
             {
-                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
                 if (field != null)
-                    return (T)field.GetValue(owner);
+                    return (T)field.GetValue(owner is Type ? null : owner);
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Cylinder.Tests
@@ -38,6 +39,153 @@ namespace Cylinder.Tests
             WaitForAttract(d);
             d.Shot("attract");
             Assert.Equal(1, d.Buttons(d.Menu)[0].m_action);
+        }
+
+        static string[] Names(Driver d, object mode)
+        {
+            return d.Buttons(mode).ConvertAll(e => e.name).ToArray();
+        }
+
+        static GameBoard Board(Driver d, int player = 0)
+        {
+            return Driver.Field<GameBoard[]>(d.Arcade, "playerBoards")[player];
+        }
+
+        static GameCell[,] Cells(Driver d, int player = 0)
+        {
+            return Driver.Field<GameCell[,]>(Board(d, player), "gameArray");
+        }
+
+        static int Pieces(Driver d, int player = 0)
+        {
+            int count = 0;
+            foreach (GameCell cell in Cells(d, player))
+                if (cell.gemType != 0)
+                    count++;
+            return count;
+        }
+
+        [Fact]
+        public void LeaveAttract_LoadsDefaultsThenShowsTheMainMenu() { Driver.Play(GetType(), nameof(LeaveAttractScript)); }
+        public static void LeaveAttractScript(Driver d)
+        {
+            ToMainMenu(d);
+            d.Until(() => GlobalVariables.GetEndlessPlayer(9) != null, "the saved values");
+            d.Shot("mainmenu");
+            for (int i = 0; i < 10; i++)
+            {
+                Assert.Equal("Anonymous", GlobalVariables.GetEndlessPlayer(i));
+                Assert.Equal(10000 - 1000 * i, GlobalVariables.GetEndlessScore(i));
+                Assert.Equal(1, GlobalVariables.GetEndlessLevel(i));
+                Assert.Equal(10000 - 1000 * i, GlobalVariables.GetRelaxScoreAt(i));
+            }
+            Assert.Equal(1, GlobalVariables.GetLastEndlessLevelReached());
+            Assert.Equal(1, GlobalVariables.GetLastPuzzleReached());
+        }
+
+        [Fact]
+        public void LeaveAttract_CorruptSaveGoesBackToAskAgain()
+        {
+            string home = Driver.NewHome();
+            File.WriteAllText(Path.Combine(Driver.SaveFolder(home), "endlessScores.txt"), "not_a_board\n");
+            Driver.Play(GetType(), nameof(CorruptSaveScript), home);
+        }
+        public static void CorruptSaveScript(Driver d)
+        {
+            for (int attempt = 0; attempt < 2; attempt++)
+            {
+                if (attempt == 0)
+                    d.AttachPad();
+                WaitForAttract(d);
+                d.Press(0, Driver.A, 0.1, 0);
+                d.Until(() => d.Mode == 4 && d.Menu.Type == 2, "the main menu");
+                d.Until(() => d.Mode == StateManager.States.MESSAGE || d.Menu.Type == Mode.attract, "the message state");
+                Assert.Null(Driver.Field<object>(typeof(GlobalVariables), "playerDevice"));
+                d.Seconds(0.3);
+            }
+        }
+
+        [Fact]
+        public void MainMenu_TrialListAndHighlightMoves() { Driver.Play(GetType(), nameof(MainMenuTrialScript)); }
+        public static void MainMenuTrialScript(Driver d)
+        {
+            ToMainMenu(d);
+            Assert.Equal(new[] { "Buy Full Version", "Endless", "Puzzle", "Relax", "Multiplayer", "How To Play", "Accolades", "Credits", "Quit" }, Names(d, d.Menu));
+            d.Frames(2);
+            Assert.Equal("Buy Full Version", d.Selected(d.Menu));
+            d.Press(0, Driver.Down);
+            Assert.Equal("Endless", d.Selected(d.Menu));
+            d.Press(0, Driver.Down);
+            d.Press(0, Driver.Up);
+            Assert.Equal("Endless", d.Selected(d.Menu));
+        }
+
+        [Fact]
+        public void MainMenu_FullList() { Driver.Play(GetType(), nameof(MainMenuFullScript), bought: true); }
+        public static void MainMenuFullScript(Driver d)
+        {
+            ToMainMenu(d);
+            Assert.Equal(new[] { "Endless", "Puzzle", "Relax", "Multiplayer", "How To Play", "Local Scores", "Accolades", "Credits", "Quit" }, Names(d, d.Menu));
+        }
+
+        [Fact]
+        public void BuyFullVersion_AsksToSignInAndStaysTrial() { Driver.Play(GetType(), nameof(BuyScript)); }
+        public static void BuyScript(Driver d)
+        {
+            ToMainMenu(d);
+            d.Choose(d.Menu, "Buy Full Version");
+            Assert.Equal("Please sign in to xbox live to purchase.", Driver.Field<string>(d.Menu, "popupText"));
+            Assert.True(Driver.Field<float>(d.Menu, "popupShowTime") > 0);
+            d.Shot("buy");
+            Assert.True(Microsoft.Xna.Framework.GamerServices.Guide.IsTrialMode);
+            Assert.Equal(2, d.Menu.Type);
+        }
+
+        [Fact]
+        public void EndlessMenu_TrialOffersThePurchase() { Driver.Play(GetType(), nameof(EndlessMenuTrialScript)); }
+        public static void EndlessMenuTrialScript(Driver d)
+        {
+            ToMainMenu(d);
+            d.Choose(d.Menu, "Endless");
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 3, "the endless menu");
+            Assert.Equal(new[] { "Buy Full Version", "Back" }, Names(d, d.Menu));
+            d.Press(0, Driver.B);
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 2, "the main menu");
+        }
+
+        [Fact]
+        public void EndlessMenu_PositionLevelAndMusic()
+        {
+            string home = Driver.NewHome();
+            File.WriteAllText(Path.Combine(Driver.SaveFolder(home), "endlessData.txt"), "3\n");
+            Driver.Play(GetType(), nameof(EndlessMenuScript), home, true);
+        }
+        public static void EndlessMenuScript(Driver d)
+        {
+            ToMainMenu(d);
+            d.Choose(d.Menu, "Endless");
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 3, "the endless menu");
+            d.Shot("endlessmenu");
+            var buttons = d.Buttons(d.Menu);
+            Assert.True(buttons[5].bIsDisabled && buttons[7].bIsDisabled);
+            int point = AssetManager.GetCurrentBackgroundPoint(0);
+            d.Choose(d.Menu, "Next", 0, 0);
+            Assert.Equal((point + 1) % 6, AssetManager.GetCurrentBackgroundPoint(0));
+            d.Until(() => AssetManager.GetSpeed(0) == 0, "the camera");
+            d.Choose(d.Menu, "Next", 0, 1);
+            Assert.Equal(2, d.Menu.levelToPlay);
+            d.Choose(d.Menu, "Last");
+            Assert.Equal(3, d.Menu.levelToPlay);
+            Assert.True(buttons[4].bIsDisabled && buttons[6].bIsDisabled);
+            d.Choose(d.Menu, "Next", 0, 1);
+            Assert.Equal(3, d.Menu.levelToPlay);
+            d.Choose(d.Menu, "First");
+            Assert.Equal(1, d.Menu.levelToPlay);
+            int song = AssetManager.currentSongNumber;
+            d.Choose(d.Menu, "Next", 0, 2);
+            Assert.Equal((song + 1) % 4, AssetManager.currentSongNumber);
+            d.Choose(d.Menu, "Prev", 0, 2);
+            Assert.Equal(song, AssetManager.currentSongNumber);
         }
     }
 
