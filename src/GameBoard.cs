@@ -198,6 +198,9 @@ namespace Cylinder {
 					if (i > 0 && gameArray[i, j].gemType == gameArray[i - 1, j].gemType)
 						gameArray[i, j].gemType--;
 
+					if (gameArray[i, j].gemType == 0)
+						gameArray[i, j].gemType = 6;
+
 					if (j > 0 && gameArray[i, j].gemType == gameArray[i, j - 1].gemType)
 						gameArray[i, j].gemType--;
 

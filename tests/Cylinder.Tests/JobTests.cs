@@ -56,6 +56,15 @@ namespace Cylinder.Tests
             return Driver.Field<GameCell[,]>(Board(d, player), "gameArray");
         }
 
+        static string Dump(Driver d)
+        {
+            string dump = "";
+            for (int j = 0; j < 8; j++, dump += "\n")
+                for (int i = 0; i < 16; i++)
+                    dump += Cells(d)[i, j].gemType + (Cells(d)[i, j].isAnimating ? "a " : "  ");
+            return dump;
+        }
+
         static int Pieces(Driver d, int player = 0)
         {
             int count = 0;
@@ -186,6 +195,73 @@ namespace Cylinder.Tests
             Assert.Equal((song + 1) % 4, AssetManager.currentSongNumber);
             d.Choose(d.Menu, "Prev", 0, 2);
             Assert.Equal(song, AssetManager.currentSongNumber);
+        }
+
+        /// <summary>Lays out a board: rows of colour digits, bottom row last, '.' empty.</summary>
+        static void Lay(Driver d, params string[] rows)
+        {
+            GameCell[,] cells = Cells(d);
+            foreach (GameCell cell in cells)
+            {
+                cell.gemType = 0;
+                cell.isSpecial = false;
+            }
+            for (int r = 0; r < rows.Length; r++)
+                for (int i = 0; i < rows[r].Length; i++)
+                    if (rows[r][i] != '.')
+                        cells[i, 8 - rows.Length + r].gemType = (short)(rows[r][i] - '0');
+        }
+
+        // Rows 1..7 with no two touching pieces of one colour, so nothing matches.
+        static readonly string[] FullBoard = Enumerable.Range(0, 8).Select(j =>
+            new string(Enumerable.Range(0, 16).Select(i => (char)('1' + (i + 2 * j) % 6)).ToArray())).ToArray();
+
+        [Fact]
+        public void EndlessGame_MatchScoresThenTheTopRowEndsIt()
+        {
+            string home = Driver.NewHome();
+            string folder = Driver.SaveFolder(home);
+            File.WriteAllText(Path.Combine(folder, "endlessData.txt"), "100\n");
+            File.WriteAllText(Path.Combine(folder, "endlessScores.txt"), string.Join("_",
+                Enumerable.Range(0, 10).Select(i => "Someone_1_" + (90 - 10 * i))) + "\n");
+            Driver.Play(GetType(), nameof(EndlessGameScript), home, true);
+            string saved = File.ReadAllText(Path.Combine(folder, "endlessScores.txt"));
+            Assert.StartsWith("Someone_1_90_Someone_1_80_Someone_1_70_Someone_1_60_Someone_1_50_Anonymous_100_40_Someone_1_40_", saved);
+        }
+        public static void EndlessGameScript(Driver d)
+        {
+            ToMainMenu(d);
+            d.Choose(d.Menu, "Endless");
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 3, "the endless menu");
+            d.Choose(d.Menu, "Last");
+            d.Choose(d.Menu, "Start");
+            d.Until(() => d.Mode == 5, "the endless game");
+            Assert.Equal(Mode.GAME_ENDLESS, d.Arcade.Type);
+            Assert.Equal(64, Pieces(d));
+            Assert.Equal(100, Board(d).CurrentLevel);
+            d.Shot("endless");
+            // a turn of the block at the cursor, moved down to the two bottom rows, lines up four
+            Lay(d, "1.......", "1011....");
+            Cells(d)[1, 6].gemType = 3;
+            Cells(d)[1, 7].gemType = 2;
+            for (int i = 0; i < 3; i++)
+                d.Press(0, Driver.Down);
+            d.Press(0, Driver.B);
+            d.Until(() => Board(d).TotalScore > 0, "the match");
+            Assert.Equal(40, Board(d).TotalScore);
+            Assert.Equal(1, Board(d).CurrentGoal);
+            d.Seconds(0.5);
+            // the rows reach the top
+            Lay(d, FullBoard);
+            d.Until(() => d.Buttons(d.Arcade).Count == 2, "the end of the game");
+            Assert.True(Board(d).m_GameOver);
+            Assert.Equal(new[] { "Retry", "Menu" }, Names(d, d.Arcade));
+            Assert.Equal(40, GlobalVariables.GetEndlessScore(5));
+            Assert.Equal(100, GlobalVariables.GetEndlessLevel(5));
+            d.Shot("endless-over");
+            d.Choose(d.Arcade, "Retry");
+            d.Until(() => d.Mode == 5 && !Board(d).m_GameOver, "a new game");
+            Assert.True(Pieces(d) == 64, Dump(d));
         }
     }
 
