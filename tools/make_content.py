@@ -240,9 +240,10 @@ def models():
 
 
 # ---- puzzles ------------------------------------------------------------------------------------
-# A puzzle is one to three stations of 4x4 pieces on the bottom rows, with an empty column between
-# them. Solved, a station is four 2x2 blocks of four colours; it is scrambled by turning 2x2 blocks
-# inside it, and undoing the scramble clears the whole station at once. A scramble is kept only if
+# A puzzle is one to three stations of 4x2 pieces on the bottom rows, with an empty column between
+# them. Solved, a station is a row of four of one colour over a row of four of another; it is
+# scrambled by turning 2x2 blocks inside it, and undoing the scramble clears the whole station at
+# once (eight pieces: nine would leave a silver). A scramble is kept only if
 # no four-piece shape forms before the last turn of its undoing, so the solution plays out as
 # written. The solutions are written for the test that plays them through GameBoard.
 
@@ -279,18 +280,17 @@ def turn_counter_clockwise(board, x, y):   # as GameBoard.TurnPiecesCounterClock
 
 
 def make_station(board, x, turns, rng):
-    """Fills columns x..x+3, rows 4..7, scrambled; answers the turns that solve it."""
+    """Fills columns x..x+3 of the two bottom rows, scrambled; answers the turns that solve it."""
     while True:
-        colours = rng.sample(range(1, 7), 4)
+        colours = rng.sample(range(1, 7), 2)
         solved = [[0] * 8 for _ in range(16)]
-        for q, colour in enumerate(colours):
-            for dx in (0, 1):
-                for dy in (0, 1):
-                    solved[(x + q % 2 * 2 + dx) % 16][4 + q // 2 * 2 + dy] = colour
+        for i in range(4):
+            solved[(x + i) % 16][6] = colours[0]
+            solved[(x + i) % 16][7] = colours[1]
         scrambled = [col[:] for col in solved]
         solution = []
         for _ in range(turns):
-            bx, by = (x + rng.randrange(3)) % 16, 4 + rng.randrange(3)
+            bx, by = (x + rng.randrange(3)) % 16, 6
             if rng.random() < 0.5:
                 turn_clockwise(scrambled, bx, by)
                 solution.append((bx, by, "CounterClockwise"))
@@ -306,7 +306,7 @@ def make_station(board, x, turns, rng):
                 ok = False
         if ok and test == solved:
             for i in range(4):
-                board[(x + i) % 16][4:8] = scrambled[(x + i) % 16][4:8]
+                board[(x + i) % 16][6:8] = scrambled[(x + i) % 16][6:8]
             return solution
 
 

@@ -200,7 +200,12 @@ namespace Cylinder.Tests
         /// <summary>Lays out a board: rows of colour digits, bottom row last, '.' empty.</summary>
         static void Lay(Driver d, params string[] rows)
         {
-            GameCell[,] cells = Cells(d);
+            Lay(d, 0, rows);
+        }
+
+        static void Lay(Driver d, int player, params string[] rows)
+        {
+            GameCell[,] cells = Cells(d, player);
             foreach (GameCell cell in cells)
             {
                 cell.gemType = 0;
@@ -262,6 +267,279 @@ namespace Cylinder.Tests
             d.Choose(d.Arcade, "Retry");
             d.Until(() => d.Mode == 5 && !Board(d).m_GameOver, "a new game");
             Assert.True(Pieces(d) == 64, Dump(d));
+        }
+
+        static void MoveCursor(Driver d, int x, int y)
+        {
+            while (Driver.Field<int>(Board(d), "cursorX") != x)
+                d.Press(0, (x - Driver.Field<int>(Board(d), "cursorX") + 16) % 16 <= 8 ? Driver.Right : Driver.Left, 0.05, 0.2);
+            while (Driver.Field<int>(Board(d), "cursorY") != y)
+                d.Press(0, Driver.Field<int>(Board(d), "cursorY") < y ? Driver.Down : Driver.Up, 0.05, 0.2);
+        }
+
+        [Fact]
+        public void PuzzleGame_SolvedPuzzleUnlocksTheNext()
+        {
+            string home = Driver.NewHome();
+            Driver.Play(GetType(), nameof(PuzzleGameScript), home, true);
+            Assert.Equal("2", File.ReadAllText(Path.Combine(Driver.SaveFolder(home), "puzzleData.txt")).Trim());
+        }
+        public static void PuzzleGameScript(Driver d)
+        {
+            ToMainMenu(d);
+            d.Choose(d.Menu, "Puzzle");
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 5, "the puzzle menu");
+            Assert.True(d.Buttons(d.Menu)[4].bIsDisabled);
+            d.Choose(d.Menu, "Start");
+            d.Until(() => d.Mode == 5, "the puzzle");
+            Assert.Equal(Mode.GAME_PUZZLE, d.Arcade.Type);
+            string[] solution = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "PuzzleSolutions.txt"))[0].Split(' ');
+            Assert.Equal(solution.Length - 1, Board(d).CurrentGoal);
+            d.Shot("puzzle");
+            foreach (string step in solution.Skip(1))
+            {
+                string[] turn = step.Split(',');
+                MoveCursor(d, int.Parse(turn[0]), int.Parse(turn[1]));
+                d.Press(0, turn[2] == "Clockwise" ? Driver.B : Driver.A);
+            }
+            d.Until(() => d.Buttons(d.Arcade).Count == 2, "the end of the puzzle");
+            Assert.False(Board(d).m_bFailed, Dump(d));
+            Assert.Equal(0, Pieces(d));
+            Assert.Equal(new[] { "Next", "Menu" }, Names(d, d.Arcade));
+            d.Shot("puzzle-solved");
+            d.Choose(d.Arcade, "Next");
+            d.Until(() => Board(d).GoalToReach == 2 && Pieces(d) > 0, "puzzle 2");
+            Assert.Equal(2, GlobalVariables.GetLastPuzzleReached());
+        }
+
+        [Fact]
+        public void PuzzleGame_LastPuzzleAwardsAnAccoladeAndOffersTheMenuOnly()
+        {
+            string home = Driver.NewHome();
+            File.WriteAllText(Path.Combine(Driver.SaveFolder(home), "puzzleData.txt"), "30\n");
+            Driver.Play(GetType(), nameof(LastPuzzleScript), home, true);
+            Assert.Contains("_True_", File.ReadAllText(Path.Combine(Driver.SaveFolder(home), "achievements.txt")));
+        }
+        public static void LastPuzzleScript(Driver d)
+        {
+            ToMainMenu(d);
+            d.Choose(d.Menu, "Puzzle");
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 5, "the puzzle menu");
+            d.Choose(d.Menu, "Last");
+            d.Choose(d.Menu, "Start");
+            d.Until(() => d.Mode == 5, "the puzzle");
+            Assert.Equal(30, Board(d).GoalToReach);
+            Lay(d);
+            d.Until(() => d.Buttons(d.Arcade).Count == 1, "the end of the puzzle");
+            Assert.Equal(new[] { "Menu" }, Names(d, d.Arcade));
+            d.Frames(2);
+            Assert.True(Achievements.achieved[(int)Achievements.AchievementNames.IM_PUZZLED]);
+        }
+
+        [Fact]
+        public void RelaxGame_ClearedBoardScoresAndOffersThePurchase()
+        {
+            string home = Driver.NewHome();
+            Driver.Play(GetType(), nameof(RelaxGameScript), home);
+            string folder = Driver.SaveFolder(home);
+            Assert.StartsWith("Anonymous_25000_Anonymous_10000_", File.ReadAllText(Path.Combine(folder, "relaxScores.txt")));
+            Assert.StartsWith("True_False_False_False_False_False_False_False_False_True", File.ReadAllText(Path.Combine(folder, "achievements.txt")));
+        }
+        public static void RelaxGameScript(Driver d)
+        {
+            ToMainMenu(d);
+            d.Choose(d.Menu, "Relax");
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 6, "the relax menu");
+            Assert.Equal(new[] { "Start", "Back", "Next", "Prev", "Next", "Prev" }, Names(d, d.Menu));
+            d.Choose(d.Menu, "Start");
+            d.Until(() => d.Mode == 5, "the relax game");
+            Assert.Equal(Mode.GAME_RELAX, d.Arcade.Type);
+            Assert.Equal(128, Pieces(d));
+            d.Shot("relax");
+            GameCell[] before = Cells(d).Cast<GameCell>().Select(c => new GameCell { gemType = c.gemType }).ToArray();
+            d.Press(0, Driver.A);
+            d.Seconds(0.5);
+            Assert.NotEqual(before.Select(c => c.gemType), Cells(d).Cast<GameCell>().Select(c => c.gemType));
+            Lay(d);
+            d.Until(() => d.Buttons(d.Arcade).Count == 2, "the end of the game");
+            Assert.Equal(25000, Board(d).TotalScore);
+            Assert.True(Driver.Field<float>(typeof(Achievements), "showTime") > 0);
+            Assert.Equal(new[] { "Buy Now!", "Menu" }, Names(d, d.Arcade));
+            d.Shot("relax-over");
+            d.Choose(d.Arcade, "Buy Now!");
+            Assert.Equal("Please sign in to xbox live to purchase.", Driver.Field<string>(d.Arcade, "popupText"));
+            d.Choose(d.Arcade, "Menu");
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 2, "the main menu");
+        }
+
+        [Fact]
+        public void Multiplayer_LobbyThenSplitScreenUntilOneBoardStands() { Driver.Play(GetType(), nameof(MultiplayerScript)); }
+        public static void MultiplayerScript(Driver d)
+        {
+            ToMainMenu(d);
+            d.AttachPad();
+            d.AttachPad();
+            d.Choose(d.Menu, "Multiplayer");
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 4, "the multiplayer menu");
+            d.Choose(d.Menu, "Start");
+            d.Until(() => d.Mode == 4 && d.Menu.Type == Mode.multi_intro, "the lobby");
+            Assert.Equal(new[] { true, false, false }, StateManager.willPlay.Take(3));
+            d.Press(0, Driver.Start);
+            Assert.Equal("Please add a another player to play.", Driver.Field<string>(d.Menu, "popupText"));
+            d.Press(1, Driver.A);
+            d.Press(2, Driver.A);
+            Assert.Equal(new[] { true, true, false }, StateManager.willPlay.Take(3));
+            d.Shot("lobby");
+            d.Choose(d.Menu, "Remove", 0, 1);
+            Assert.Equal(new[] { true, false, false }, StateManager.willPlay.Take(3));
+            d.Press(1, Driver.A);
+            d.Press(0, Driver.Start);
+            d.Until(() => d.Mode == 5, "the match");
+            Assert.Equal(Mode.GAME_MULTIPLAYER, d.Arcade.Type);
+            Assert.Equal(2, AssetManager.activePlayers);
+            Assert.Equal(640, AssetManager.playerViewports[1].X);
+            d.Shot("match");
+            Lay(d, 1, FullBoard);
+            d.Until(() => d.Buttons(d.Arcade).Count == 2, "the end of the match");
+            Assert.True(Board(d, 0).m_MultiplayerWinner);
+            Assert.False(Board(d, 1).m_MultiplayerWinner);
+            Assert.Equal(new[] { "Retry", "Menu" }, Names(d, d.Arcade));
+        }
+
+        [Fact]
+        public void PauseAndResume_ReturnsToTheSameBoard() { Driver.Play(GetType(), nameof(PauseScript)); }
+        public static void PauseScript(Driver d)
+        {
+            ToMainMenu(d);
+            d.Choose(d.Menu, "Relax");
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 6, "the relax menu");
+            d.Choose(d.Menu, "Start");
+            d.Until(() => d.Mode == 5, "the relax game");
+            string board = Dump(d);
+            d.Press(0, Driver.Start);
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 2, "the pause menu");
+            Assert.Equal(new[] { "Resume Game", "Buy Full Version", "Main Menu" }, Names(d, d.Menu));
+            d.Shot("pause");
+            d.Press(0, Driver.Start);
+            d.Until(() => d.Mode == 5, "the game again");
+            Assert.Equal(board, Dump(d));
+            d.Press(0, Driver.Start);
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 2, "the pause menu");
+            d.Choose(d.Menu, "Main Menu");
+            Assert.False(StateManager.IsGameInProgress());
+            Assert.Equal("Buy Full Version", Names(d, d.Menu)[0]);
+            Assert.Equal(9, Names(d, d.Menu).Length);
+        }
+
+        [Fact]
+        public void HowToPlay_FourPages() { Driver.Play(GetType(), nameof(HowToPlayScript)); }
+        public static void HowToPlayScript(Driver d)
+        {
+            ToMainMenu(d);
+            d.Choose(d.Menu, "How To Play");
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 7, "the help");
+            var buttons = d.Buttons(d.Menu);
+            Assert.Equal(1, d.Menu.howToPlayPage);
+            Assert.True(buttons[1].bIsDisabled);
+            for (int page = 2; page <= 4; page++)
+            {
+                d.Choose(d.Menu, "Next");
+                Assert.Equal(page, d.Menu.howToPlayPage);
+            }
+            Assert.True(buttons[2].bIsDisabled);
+            d.Shot("help");
+            d.Choose(d.Menu, "Prev");
+            Assert.Equal(3, d.Menu.howToPlayPage);
+            d.Press(0, Driver.B);
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 2, "the main menu");
+        }
+
+        [Fact]
+        public void LocalScores_EndlessThenRelaxTable() { Driver.Play(GetType(), nameof(LocalScoresScript), bought: true); }
+        public static void LocalScoresScript(Driver d)
+        {
+            ToMainMenu(d);
+            d.Choose(d.Menu, "Local Scores");
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 9, "the scores");
+            Assert.Equal(new[] { "Back", "Relax Scores" }, Names(d, d.Menu));
+            d.Shot("scores");
+            d.Choose(d.Menu, "Relax Scores");
+            Assert.Equal(new[] { "Back", "Endless Scores" }, Names(d, d.Menu));
+            d.Press(0, Driver.B);
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 2, "the main menu");
+        }
+
+        [Fact]
+        public void Accolades_ShowsTheSavedOnes()
+        {
+            string home = Driver.NewHome();
+            File.WriteAllText(Path.Combine(Driver.SaveFolder(home), "achievements.txt"),
+                "False_False_False_True_False_False_False_False_False_False\n");
+            Driver.Play(GetType(), nameof(AccoladesScript), home);
+        }
+        public static void AccoladesScript(Driver d)
+        {
+            ToMainMenu(d);
+            d.Choose(d.Menu, "Accolades");
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 8, "the accolades");
+            Assert.Equal(new[] { false, false, false, true, false }, Achievements.achieved.Take(5));
+            d.Shot("accolades");
+            d.Press(0, Driver.B);
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 2, "the main menu");
+        }
+
+        [Fact]
+        public void Credits_ShowsTheWindowAndGoesBack() { Driver.Play(GetType(), nameof(CreditsScript)); }
+        public static void CreditsScript(Driver d)
+        {
+            ToMainMenu(d);
+            d.Choose(d.Menu, "Credits");
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 10, "the credits");
+            Assert.Equal(new[] { "Back" }, Names(d, d.Menu));
+            d.Press(0, Driver.B);
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 2, "the main menu");
+        }
+
+        [Fact]
+        public void Quit_EndsTheProgram() { Driver.Play(GetType(), nameof(QuitScript)); }
+        public static void QuitScript(Driver d)
+        {
+            ToMainMenu(d);
+            d.ExpectExit = true;
+            d.Choose(d.Menu, "Quit");
+            d.Frames(100);
+            throw new Exception("the game is still running");
+        }
+
+        [Fact]
+        public void Music_PlaysInAModeMenuPausesInTheMainMenuAndSteps() { Driver.Play(GetType(), nameof(MusicScript)); }
+        public static void MusicScript(Driver d)
+        {
+            ToMainMenu(d);
+            d.Until(() => GlobalVariables.GetSound(), "the options");
+            d.Choose(d.Menu, "Relax");
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 6, "the relax menu");
+            Assert.Equal(Microsoft.Xna.Framework.Media.MediaState.Playing, Microsoft.Xna.Framework.Media.MediaPlayer.State);
+            Assert.NotNull(AssetManager.soundInstances[0]);
+            int song = AssetManager.currentSongNumber;
+            d.Choose(d.Menu, "Next", 0, 1);
+            Assert.Equal((song + 1) % 4, AssetManager.currentSongNumber);
+            Assert.Equal(Microsoft.Xna.Framework.Media.MediaState.Playing, Microsoft.Xna.Framework.Media.MediaPlayer.State);
+            d.Press(0, Driver.B);
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 2, "the main menu");
+            Assert.Equal(Microsoft.Xna.Framework.Media.MediaState.Paused, Microsoft.Xna.Framework.Media.MediaPlayer.State);
+        }
+
+        [Fact]
+        public void LicenceChange_RebuildsTheMainMenu() { Driver.Play(GetType(), nameof(LicenceScript)); }
+        public static void LicenceScript(Driver d)
+        {
+            ToMainMenu(d);
+            d.Choose(d.Menu, "Credits");
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 10, "the credits");
+            Microsoft.Xna.Framework.GamerServices.Guide.MarkBoughtForTests(true);
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 2, "the main menu");
+            Assert.Equal("Local Scores", Names(d, d.Menu)[5]);
         }
     }
 
