@@ -399,6 +399,12 @@ namespace Cylinder.Tests
             Assert.Equal(2, AssetManager.activePlayers);
             Assert.Equal(640, AssetManager.playerViewports[1].X);
             d.Shot("match");
+            // eight at once shortens the other board's drop timer by (8-4)^2/25 of a drop
+            float before = Board(d, 1).DropTime;
+            Lay(d, 0, "55555555");
+            d.Until(() => Board(d).TotalScore > 0, "the combo");
+            d.Frames(2);
+            Assert.True(before - Board(d, 1).DropTime > 16 / 25f * Definitions.CURRENT_DROP_TIME(2) - 1);
             Lay(d, 1, FullBoard);
             d.Until(() => d.Buttons(d.Arcade).Count == 2, "the end of the match");
             Assert.True(Board(d, 0).m_MultiplayerWinner);
