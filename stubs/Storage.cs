@@ -89,8 +89,6 @@ namespace Microsoft.Xna.Framework.Storage
             this.folder = folder;
         }
 
-        public bool IsDisposed { get; private set; }
-
         public bool FileExists(string file)
         {
             return File.Exists(Path.Combine(folder, file));
@@ -101,9 +99,9 @@ namespace Microsoft.Xna.Framework.Storage
             return File.Open(Path.Combine(folder, file), mode);
         }
 
+        /// <summary>Nothing is held open between calls: each file is opened and closed by its caller.</summary>
         public void Dispose()
         {
-            IsDisposed = true;
         }
     }
 }

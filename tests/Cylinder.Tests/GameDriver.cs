@@ -24,6 +24,8 @@ namespace Cylinder.Tests
         [DllImport("libSDL2-2.0.so.0")] static extern IntPtr SDL_JoystickOpen(int index);
         [DllImport("libSDL2-2.0.so.0")] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
         [DllImport("libSDL2-2.0.so.0")] static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
+        [DllImport("libSDL2-2.0.so.0")] static extern void SDL_JoystickClose(IntPtr joystick);
+        [DllImport("libSDL2-2.0.so.0")] static extern int SDL_JoystickDetachVirtual(int index);
 
         readonly IntPtr[] pads = new IntPtr[4];
         int padCount;
@@ -132,6 +134,15 @@ namespace Cylinder.Tests
             pads[padCount] = pad;
             Frames(5);
             return padCount++;
+        }
+
+        /// <summary>Unplugs the last pad plugged in.</summary>
+        public void DetachPad()
+        {
+            padCount--;
+            SDL_JoystickClose(pads[padCount]);
+            SDL_JoystickDetachVirtual(padCount);
+            Frames(5);
         }
 
         /// <summary>

@@ -429,6 +429,15 @@ namespace Cylinder.Tests
             d.Press(0, Driver.Start);
             d.Until(() => d.Mode == 5, "the game again");
             Assert.Equal(board, Dump(d));
+            // an unplugged pad pauses too, and asks for the pad back
+            d.DetachPad();
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 2, "the pause menu");
+            Assert.Equal("Please reconnect controller to resume play", Driver.Field<string>(d.Menu, "popupText"));
+            d.AttachPad();
+            d.Seconds(0.3);
+            d.Press(0, Driver.Start);
+            d.Until(() => d.Mode == 5, "the game again");
+            Assert.Equal(board, Dump(d));
             d.Press(0, Driver.Start);
             d.Until(() => d.Mode == 4 && d.Menu.Type == 2, "the pause menu");
             d.Choose(d.Menu, "Main Menu");
