@@ -21,6 +21,7 @@ namespace Cylinder.Tests
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("HOME", oldHome);
+            GlobalVariables.SetSound(false);        // no sounds are loaded outside the game
         }
 
         /// <summary>Starts as the game does after a restart: no device, then the selector's load.</summary>
