@@ -22,6 +22,7 @@ namespace Cylinder.Tests
         {
             Environment.SetEnvironmentVariable("HOME", oldHome);
             GlobalVariables.SetSound(false);        // no sounds are loaded outside the game
+            typeof(GlobalVariables).GetField("playerDevice", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         }
 
         /// <summary>Starts as the game does after a restart: no device, then the selector's load.</summary>
