@@ -90,13 +90,17 @@ def sounds():
             (1, i32(len(fmt)) + fmt + i32(samples * 2) + b"\0" * (samples * 2) + i32(0, samples, 100)))
 
 
+SONG_SECONDS = 300
+
+
 def songs():
     ogg = path("Music/silence.ogg")
     if not os.path.exists(ogg):
-        subprocess.run(["sox", "-n", "-r", "44100", "-c", "2", ogg, "trim", "0", "1"], check=True)
+        # as long as a song, in mono at a low rate and the lowest quality to keep the file small
+        subprocess.run(["sox", "-n", "-r", "8000", "-c", "1", "-C", "-1", ogg, "trim", "0", str(SONG_SECONDS)], check=True)
     for n in range(1, 5):
         xnb("Music/Song%d" % n, [FRAMEWORK + "SongReader", FRAMEWORK + "Int32Reader"],
-            (1, string("silence.ogg") + uleb(2) + i32(1000)))
+            (1, string("silence.ogg") + uleb(2) + i32(SONG_SECONDS * 1000)))
 
 
 def video():

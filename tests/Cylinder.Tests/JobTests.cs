@@ -399,13 +399,17 @@ namespace Cylinder.Tests
             Assert.Equal(2, AssetManager.activePlayers);
             Assert.Equal(640, AssetManager.playerViewports[1].X);
             d.Shot("match");
-            // eight at once shortens the other board's drop timer by (8-4)^2/25 of a drop
+            // eight at once shortens the other board's drop timer by (8-4)^2/25 of a drop;
+            // a full drop ahead, so no row falls in between however slow the machine is
+            Board(d, 1).DropTime = Definitions.CURRENT_DROP_TIME(2);
             float before = Board(d, 1).DropTime;
             Lay(d, 0, "55555555");
             d.Until(() => Board(d).TotalScore > 0, "the combo");
             d.Frames(2);
             Assert.True(before - Board(d, 1).DropTime > 16 / 25f * Definitions.CURRENT_DROP_TIME(2) - 1);
             Lay(d, 1, FullBoard);
+            // the next row is due at once, so the wait does not hang on the machine's speed
+            Board(d, 1).DropTime = 0;
             d.Until(() => d.Buttons(d.Arcade).Count == 2, "the end of the match");
             Assert.True(Board(d, 0).m_MultiplayerWinner);
             Assert.False(Board(d, 1).m_MultiplayerWinner);
@@ -543,6 +547,13 @@ namespace Cylinder.Tests
             d.Press(0, Driver.B);
             d.Until(() => d.Mode == 4 && d.Menu.Type == 2, "the main menu");
             Assert.Equal(Microsoft.Xna.Framework.Media.MediaState.Paused, Microsoft.Xna.Framework.Media.MediaPlayer.State);
+            // the song goes on through the game that follows a mode's menu
+            d.Choose(d.Menu, "Relax");
+            d.Until(() => d.Mode == 4 && d.Menu.Type == 6, "the relax menu");
+            d.Choose(d.Menu, "Start");
+            d.Until(() => d.Mode == 5, "the relax game");
+            d.Seconds(2);
+            Assert.Equal(Microsoft.Xna.Framework.Media.MediaState.Playing, Microsoft.Xna.Framework.Media.MediaPlayer.State);
         }
 
         [Fact]
