@@ -104,20 +104,24 @@ namespace Cylinder.Tests
             }
         }
 
+        /// <summary>Game time per frame: the game's clock runs by frames, so its button repeats and
+        /// timers do not hang on how fast or busy the machine is.</summary>
+        public const double Step = 1 / 30.0;
+
+        /// <summary>Lets the game run for this much of its own time.</summary>
         public void Seconds(double seconds)
         {
-            Stopwatch clock = Stopwatch.StartNew();
-            while (clock.Elapsed.TotalSeconds < seconds)
-                Frames(1);
+            Frames((int)Math.Ceiling(seconds / Step - 1e-6));
         }
 
-        /// <summary>Runs frames until the condition holds; fails after the timeout.</summary>
+        /// <summary>Runs frames until the condition holds; fails once the timeout has passed on both
+        /// the game's clock and the wall's (the intro video and the storage selector run on the wall's).</summary>
         public void Until(Func<bool> condition, string what, double timeout = 20)
         {
             Stopwatch clock = Stopwatch.StartNew();
-            while (!condition())
+            for (int frames = 0; !condition(); frames++)
             {
-                if (clock.Elapsed.TotalSeconds > timeout)
+                if (clock.Elapsed.TotalSeconds > timeout && frames * Step > timeout)
                     throw new TimeoutException("waited for " + what + "; mode " + StateManager.GetMode());
                 Frames(1);
             }
@@ -146,16 +150,14 @@ namespace Cylinder.Tests
         }
 
         /// <summary>
-        /// Holds a button, then lets it go, each for at least some frames and some time: the
-        /// game's repeat timers count real seconds.
+        /// Holds a button, then lets it go, each for some of the game's time: the hold stays under
+        /// the game's repeat delays, the release over them.
         /// </summary>
         public void Press(int pad, int button, double hold = 0.1, double release = 0.3)
         {
             SDL_JoystickSetVirtualButton(pads[pad], button, 1);
-            Frames(3);
             Seconds(hold);
             SDL_JoystickSetVirtualButton(pads[pad], button, 0);
-            Frames(3);
             Seconds(release);
         }
 
@@ -261,6 +263,7 @@ namespace Cylinder.Tests
     {
         readonly Driver driver;
         public volatile bool Finished;
+        readonly GameTime clock = new GameTime();
 
         public ScriptedGame(Driver driver)
         {
@@ -269,7 +272,9 @@ namespace Cylinder.Tests
 
         protected override void Update(GameTime gameTime)
         {
-            base.Update(gameTime);
+            clock.ElapsedGameTime = TimeSpan.FromTicks((long)(Driver.Step * TimeSpan.TicksPerSecond));
+            clock.TotalGameTime += clock.ElapsedGameTime;
+            base.Update(clock);
             if (!Finished)
                 driver.AfterUpdate();
             if (Finished)
@@ -278,7 +283,7 @@ namespace Cylinder.Tests
 
         protected override void Draw(GameTime gameTime)
         {
-            base.Draw(gameTime);
+            base.Draw(clock);
             driver.AfterDraw(GraphicsDevice);
         }
     }
