@@ -174,6 +174,8 @@ namespace Cylinder
 		{
 			if (GlobalVariables.GetSound())
 			{
+				if (soundInstances[soundChannel] != null)
+					soundInstances[soundChannel].Dispose();
 				soundInstances[soundChannel] = soundEffects[which].CreateInstance();
 
 				if (which == 9)
@@ -430,7 +432,7 @@ namespace Cylinder
 				rotateTimer[i] = 0;
 			}
 
-			currentLevelLoaded = 0;
+			currentLevelLoaded = level;
 		}
 
 		public static float GetGemWidth()
@@ -634,8 +636,8 @@ namespace Cylinder
 				rotate[player].Y += (rotation[player].Y / rotateTime[player]) * (float)gameTime.ElapsedGameTime.TotalSeconds;
 				rotate[player].X += (rotation[player].X / rotateTime[player]) * (float)gameTime.ElapsedGameTime.TotalSeconds;
 
-				MathHelper.WrapAngle(rotate[player].X);
-				MathHelper.WrapAngle(rotate[player].Y);
+				rotate[player].X = MathHelper.WrapAngle(rotate[player].X);
+				rotate[player].Y = MathHelper.WrapAngle(rotate[player].Y);
 
 				rotateTimer[player] -= (float)gameTime.ElapsedGameTime.TotalSeconds;
 			}
@@ -645,7 +647,7 @@ namespace Cylinder
 			{
 				rotate[player].X -= (rotation[player].X / rotateTime[player]) * (float)gameTime.ElapsedGameTime.TotalSeconds;
 
-				MathHelper.WrapAngle(rotate[player].X);
+				rotate[player].X = MathHelper.WrapAngle(rotate[player].X);
 
 				rotateTimer[player] -= (float)gameTime.ElapsedGameTime.TotalSeconds;
 			}

@@ -79,16 +79,16 @@ namespace Cylinder
                 * Matrix.CreateTranslation(new Vector3(0, m_height, 0));
             AssetManager.specialEffect.World *= Matrix.CreateTranslation(AssetManager.GetBackgroundPosition(player));
 
-            // Alpha starts at 2 and the float Color constructor clamps it to 1, so the beam stays
+            // Alpha starts at 2 and the Color constructor clamps it to 1, so the beam stays
             // opaque for the first half and fades linearly over the second. For example, at three
             // quarters elapsed, alpha is 0.5.
             float alpha = (m_time * 2 / m_totalTime);
 
             Color[] color = new Color[4];
-            color[0] = new Color(m_color.R, m_color.G, m_color.B, alpha);
-            color[1] = new Color(m_color.R, m_color.G, m_color.B, alpha);
-            color[2] = new Color(m_color.R, m_color.G, m_color.B, alpha);
-            color[3] = new Color(m_color.R, m_color.G, m_color.B, alpha);
+            color[0] = new Color(m_color, alpha);
+            color[1] = new Color(m_color, alpha);
+            color[2] = new Color(m_color, alpha);
+            color[3] = new Color(m_color, alpha);
 
             if(!drawReflection)
             {

@@ -19,7 +19,7 @@ namespace Cylinder
 
 		/// <summary>
 		/// Only the one-time flag is stored here. Content and name are not used, and the particle
-		/// list is left unset.
+		/// list starts empty.
 		/// </summary>
 		public Emitter(ContentManager Content, string name, bool oneTime)
 		{
@@ -51,6 +51,7 @@ namespace Cylinder
             m_startAlpha = toCopy.m_startAlpha;
             m_endAlpha = toCopy.m_endAlpha;
             m_maxParticles = toCopy.m_maxParticles;
+            m_oneTime = toCopy.m_oneTime;
             m_texture = toCopy.m_texture;
 
             // Create a new particle for each particle
@@ -180,14 +181,13 @@ namespace Cylinder
                     if (!m_particles[i].GetLife()&&!m_particles[i].Undead())
                     {
                         m_particles[i].SetLife(true);
-                        // The seed comes from the frame time alone. Frames with equal seconds get
-                        // the same seed and therefore the same random offsets, angles and speed.
-                        Random rand = new Random((int)(seconds * 65536));
+                        // Each spawn gets its own seed, so particles differ in offset, angle and speed.
+                        Random rand = new Random();
                         // Pick a random position in the cubic range
                         Vector3 randomPosition = new Vector3(
                             (float)(rand.NextDouble() * m_range.X) - m_range.X / 2,
-                            (float)(rand.NextDouble() * m_range.X) - m_range.X / 2,
-                            (float)(rand.NextDouble() * m_range.X) - m_range.X / 2);
+                            (float)(rand.NextDouble() * m_range.Y) - m_range.Y / 2,
+                            (float)(rand.NextDouble() * m_range.Z) - m_range.Z / 2);
                         m_particles[i].SetPosition(m_position + randomPosition);
 
                         // Pick the direction, based on the cone rules
@@ -249,8 +249,8 @@ namespace Cylinder
         public void Draw(GraphicsDevice GraphicsDevice, BasicEffect inputEffect)
         {
             // Sorts the shared list in place, farthest from the camera first, so blended particles
-            // draw back to front. The sort is quadratic in the particle count. The camera position
-            // is taken from the effect's World translation.
+            // draw back to front. The sort is quadratic in the particle count. The effect's World
+            // translation offsets each particle.
             for (int a = 0; a < m_particles.Count; a++)
             {
                 for (int b = a + 1; b < m_particles.Count; b++)
@@ -298,7 +298,7 @@ namespace Cylinder
         private bool m_oneTime;
         private bool m_alive=true;
 
-        private List<Particle> m_particles;
+        private List<Particle> m_particles = new List<Particle>();
 
         private Texture2D m_texture;
     }

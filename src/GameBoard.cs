@@ -246,6 +246,7 @@ namespace Cylinder {
 
 			string_from_file = reader.ReadLine();
 			extra = Convert.ToInt32 (string_from_file);
+			reader.Close();
 
 			return extra;
 		}
@@ -512,21 +513,23 @@ namespace Cylinder {
 							// A comboed gem that is silver, or that touches a silver gem (live 7
 							// or removing -7) on the left, right, above or below, marks its colour
 							// in IsType. The board wraps left and right but not vertically, so the
-							// row above is checked only when j > 0.
+							// row above is checked only when j > 0 and the row below when j < 7.
 							if (gameArray[i, j].gemType == 7 ||
 								gameArray[(i + 1) % 16, j].gemType == 7 ||
 								gameArray[(i - 1 + 16) % 16, j].gemType == 7 ||
 								((j > 0) &&
 								gameArray[i, j - 1].gemType == 7) ||
-								gameArray[i, (j + 1) % 8].gemType == 7 ||
+								((j < 7) &&
+								gameArray[i, j + 1].gemType == 7) ||
 								gameArray[(i + 1) % 16, j].gemType == -7 ||
 								gameArray[(i - 1 + 16) % 16, j].gemType == -7 ||
 								((j > 0) &&
 								gameArray[i, j - 1].gemType == -7) ||
-								gameArray[i, (j + 1) % 8].gemType == -7) {
-								// IsType is indexed by gemType. This cell is still comboed and not
-								// yet removed here, so its type is positive (1..7).
-								IsType[gameArray[i, j].gemType] = true;
+								((j < 7) &&
+								gameArray[i, j + 1].gemType == -7)) {
+								// IsType is indexed by colour. A special gem across the cylinder may
+								// already have removed this cell and negated its type.
+								IsType[Math.Abs(gameArray[i, j].gemType)] = true;
 							}
 							// RemoveGem negates the type. This is why the silver sweep below can
 							// skip the cells already cleared in this pass.

@@ -184,7 +184,7 @@ namespace Cylinder
                 }
                 else
                 {
-                    numButtons = 10;
+                    numButtons = 9;
                 }
             }
             else

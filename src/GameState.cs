@@ -542,9 +542,8 @@ namespace Cylinder
                         text.drawString( GraphicsDevice, "Puzzle Pieces Left:", pCenter.X - 132, posY + 30 );
                         text.drawString( GraphicsDevice, active.ToString( ), pCenter.X + 132 - (int)text.getStringWidth( active.ToString( ), 1 ), posY + 30 );
                         TimeSpan span = TimeSpan.FromSeconds( playerBoards[i].TimePlayed );
-                        // Shows minutes, seconds and milliseconds; hours are dropped, and
-                        // milliseconds may need three digits despite D2.
-                        string time = string.Format("{0:D2}:{1:D2}:{2:D2}", span.Minutes, span.Seconds, span.Milliseconds);
+                        // Shows minutes, seconds and milliseconds; hours are dropped.
+                        string time = string.Format("{0:D2}:{1:D2}:{2:D3}", span.Minutes, span.Seconds, span.Milliseconds);
                         text.drawString( GraphicsDevice, "Time Lasted:", pCenter.X - 132, posY + 48 );
                         text.drawString( GraphicsDevice, time, pCenter.X + 132 - (int)text.getStringWidth( time, 1 ), posY + 48 );
                     }
@@ -768,9 +767,9 @@ namespace Cylinder
             {
                 case BUTTON_SCORES:
                     AssetManager.currentGamePlayers = AssetManager.activePlayers;                    
-                    // Leaving after game over clears the game type, so the finish screen does not
-                    // treat it as a game that can be resumed.
-                    if( playerBoards[0].m_GameOver ) {
+                    // Leaving after every board is over clears the game type, so the finish screen
+                    // does not treat it as a game that can be resumed.
+                    if( playerBoards.Take( AssetManager.activePlayers ).All( board => board.m_GameOver ) ) {
                         StateManager.SetGameType( GAME_NONE );
                     } else {
                         StateManager.SetGameType( Type );

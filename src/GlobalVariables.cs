@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.GamerServices;
 using System.IO;
+using System.Threading;
 
 namespace Cylinder
 {
@@ -45,9 +46,11 @@ namespace Cylinder
         private static StorageDevice playerDevice = null;
         /// <summary>
         /// Stays null between operations. Each load or save opens the container, uses it, and
-        /// disposes it again.
+        /// disposes it again, holding storageLock from open to close, so the selector's load and a
+        /// save never share it.
         /// </summary>
         private static StorageContainer playerStorage = null;
+        private static readonly object storageLock = new object();
 
         //stuff for relax mode
         private static int[] RelaxScores = new int[10];
@@ -258,6 +261,7 @@ namespace Cylinder
         /// </summary>
         private static void OpenSaveDataContainer()
         {
+            Monitor.Enter(storageLock);
             if(playerStorage == null)
             {
                 // A single container named "SaveData" holds every file this class reads and
@@ -279,6 +283,8 @@ namespace Cylinder
             if (playerStorage != null) 
                 playerStorage.Dispose();
             playerStorage = null;
+            if (Monitor.IsEntered(storageLock))
+                Monitor.Exit(storageLock);
         }
 
         /// <summary>
@@ -431,9 +437,8 @@ namespace Cylinder
         /// </summary>
         public static void SaveOptionData()
         {
-            // Without a device the options stay only in memory. This check looks at null only and
-            // does not test IsConnected.
-            if (playerDevice == null)
+            // Without a connected device the options stay only in memory.
+            if (playerDevice == null || !playerDevice.IsConnected)
                 return;
 
             OpenSaveDataContainer();

@@ -137,7 +137,7 @@ namespace Cylinder
         {
             // Returns the squared length, which is enough for ordering by distance and avoids a
             // square root.
-            Vector3 dirFromCam = m_position + worldTranslation - AssetManager.worldEffect.Projection.Translation;
+            Vector3 dirFromCam = m_position + worldTranslation - Matrix.Invert(AssetManager.worldEffect.View).Translation;
             return dirFromCam.LengthSquared();
         }
 
@@ -190,10 +190,11 @@ namespace Cylinder
                 temp.Decompose(out s, out q, out t);
 
                 // Only the world matrix is set here. No geometry is submitted in this method.
+                Matrix camera = Matrix.Invert(AssetManager.specialEffect.View);
                 AssetManager.specialEffect.World = (
                     Matrix.CreateScale(m_scale) *
                     Matrix.CreateScale(s) *
-                    Matrix.CreateBillboard(m_position + t, AssetManager.specialEffect.Projection.Translation, Vector3.Up, Vector3.Normalize(-AssetManager.specialEffect.Projection.Translation))
+                    Matrix.CreateBillboard(m_position + t, camera.Translation, Vector3.Up, camera.Forward)
                     * Matrix.CreateFromQuaternion(q)
                     );
             }

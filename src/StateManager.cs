@@ -427,7 +427,7 @@ namespace Cylinder{
                     }
 
                     //up
-                    if ((padState.DPad.Up == ButtonState.Pressed || padState.ThumbSticks.Left.Y > 0.25f))
+                    if (padState.Buttons.B == ButtonState.Released && nDown == 0 && (padState.DPad.Up == ButtonState.Pressed || padState.ThumbSticks.Left.Y > 0.25f))
                     {
                         if (upRepeat[player] <= 0.0f)
                         {
@@ -458,7 +458,7 @@ namespace Cylinder{
                     }
 
                     //down
-                    if ((padState.DPad.Down == ButtonState.Pressed || padState.ThumbSticks.Left.Y < -0.25f))
+                    if (padState.Buttons.B == ButtonState.Released && nDown == 0 && (padState.DPad.Down == ButtonState.Pressed || padState.ThumbSticks.Left.Y < -0.25f))
                     {
                         if (downRepeat[player] <= 0.0f)
                         {

@@ -298,7 +298,7 @@ namespace Cylinder
         public static void drawRowHighLight(GraphicsDevice GraphicsDevice, bool drawReflection, int player, float height, float yOffset, float angleOffset)
         {
             Color color0 = new Color(0, 0, 0, 0);
-            Color color1 = new Color(1, 0, 0, 1);
+            Color color1 = new Color(1f, 0f, 0f, 1f);
             // Nine columns at 45-degree steps on a radius-6 ring. The first and last both land on
             // angleOffset, which closes the ring. Each column holds top, middle and bottom
             // vertices.

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -31,6 +32,8 @@ namespace Cylinder.Tests
         int padCount;
         readonly AutoResetEvent toGame = new AutoResetEvent(false), toScript = new AutoResetEvent(false);
         string shotPath;
+        Color[] pixels;
+        bool grab;
         public ScriptedGame Game;
         public int Frame;
         /// <summary>Set by a script that ends the program itself.</summary>
@@ -78,11 +81,15 @@ namespace Cylinder.Tests
 
         internal void AfterDraw(GraphicsDevice device)
         {
-            if (shotPath == null)
+            if (shotPath == null && !grab)
                 return;
             PresentationParameters pp = device.PresentationParameters;
             Color[] data = new Color[pp.BackBufferWidth * pp.BackBufferHeight];
             device.GetBackBufferData(data);
+            pixels = (Color[])data.Clone();
+            grab = false;
+            if (shotPath == null)
+                return;
             for (int i = 0; i < data.Length; i++)
                 data[i].A = 255;
             using (Texture2D texture = new Texture2D(device, pp.BackBufferWidth, pp.BackBufferHeight))
@@ -175,6 +182,15 @@ namespace Cylinder.Tests
             Directory.CreateDirectory(folder);
             shotPath = Path.Combine(folder, name + ".png");
             Frames(2);
+        }
+
+        /// <summary>The next frame's pixels, counted in rows top to bottom where they pass the test.</summary>
+        public int CountPixels(int top, int bottom, Func<Color, bool> test)
+        {
+            grab = true;
+            Frames(2);
+            int width = Game.GraphicsDevice.PresentationParameters.BackBufferWidth;
+            return pixels.Skip(top * width).Take((bottom - top) * width).Count(test);
         }
 
         public int Mode { get { return StateManager.GetMode(); } }

@@ -267,6 +267,17 @@ namespace Cylinder.Tests
             d.Choose(d.Arcade, "Retry");
             d.Until(() => d.Mode == 5 && !Board(d).m_GameOver, "a new game");
             Assert.True(Pieces(d) == 64, Dump(d));
+
+            // a full top row lights the red warning round the top of the cylinder
+            Board(d).DropTime = 1000;
+            Lay(d, Enumerable.Range(0, 8).Select(j => new string(Enumerable.Range(0, 16).Select(i => (char)('2' + (i + j) % 2)).ToArray())).ToArray());
+            d.Seconds(0.5);
+            Assert.True(d.CountPixels(90, 240, c => c.R > 200 && c.G < 80 && c.B < 80) > 500, "the warning glows red");
+            // a special piece fires its green beam
+            Lay(d, "1111....3333....");
+            Cells(d)[0, 7].isSpecial = true;
+            d.Frames(3);
+            Assert.True(d.CountPixels(0, 720, c => c.G > c.R + 60 && c.G > c.B + 30) > 500, "the beam is green");
         }
 
         static void MoveCursor(Driver d, int x, int y)

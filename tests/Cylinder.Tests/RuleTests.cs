@@ -159,6 +159,11 @@ namespace Cylinder.Tests
             Assert.True(h.Cells[8, 7].gemType < 0);
             Assert.Equal(5, h.Removed);
             Assert.Equal(10 * 4 + 10, h.Board.TotalScore);
+
+            // the piece across is in a match of its own beside a silver: its colour is still swept
+            h = new Harness().Lay("..............4.", "a111...74444....");
+            h.Match(Mode.GAME_RELAX);
+            Assert.True(h.Cells[14, 6].gemType < 0);
         }
 
         [Fact]
