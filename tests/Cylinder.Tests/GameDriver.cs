@@ -86,7 +86,7 @@ namespace Cylinder.Tests
             PresentationParameters pp = device.PresentationParameters;
             Color[] data = new Color[pp.BackBufferWidth * pp.BackBufferHeight];
             device.GetBackBufferData(data);
-            pixels = (Color[])data.Clone();
+            pixels = data;
             grab = false;
             if (shotPath == null)
                 return;
